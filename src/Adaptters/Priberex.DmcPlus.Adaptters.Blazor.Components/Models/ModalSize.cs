@@ -1,0 +1,6 @@
+namespace Priberex.DmcPlus.Adapters.Blazor.Components.Models;
+
+public enum ModalSize
+{
+    Large
+}

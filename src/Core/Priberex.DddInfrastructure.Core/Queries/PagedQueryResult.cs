@@ -1,0 +1,7 @@
+namespace Priberex.DddInfrastructure.Core.Queries;
+
+public class PagedQueryResult<T>
+{
+    public List<T> Items { get; set; } = new();
+    public int TotalCount { get; set; }
+}
