@@ -112,17 +112,16 @@ public class UsersPageTests : BunitContext
     {
         await SignInAsync("admin", "admin");
         await CreateUserAsync("Luigi Verdi");
+        await CreateUserAsync("Mario Rossi");
         var cut = RenderPage();
 
         cut.WaitForAssertion(() => Row(cut, "Luigi Verdi").QuerySelector("i.fa-trash").ParentElement.Click());
         cut.WaitForElement(".modal-footer .btn-secondary").Click();
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".modal")));
-        Assert.Equal(["Amministratore", "Luigi Verdi"], Names(cut));
-
-        Row(cut, "Luigi Verdi").QuerySelector("i.fa-trash").ParentElement.Click();
+        Row(cut, "Mario Rossi").QuerySelector("i.fa-trash").ParentElement.Click();
         cut.WaitForElement(".modal-footer .btn-primary").Click();
 
-        cut.WaitForAssertion(() => Assert.Equal(["Amministratore"], Names(cut)));
+        cut.WaitForAssertion(() => Assert.Equal(["Amministratore", "Luigi Verdi"], Names(cut)));
     }
 
     [Theory]
