@@ -47,7 +47,7 @@ api.MapGet("DropDown/{name}", (string name) => app.Configuration.GetSection($"Dr
 api.MapPost("ListaUtentiQueryModel", (ListaUtentiQueryParameters parameters) =>
 {
     var search = parameters.SearchText ?? string.Empty;
-    var sort = typeof(ListaUtentiQueryModel).GetProperty(parameters.SortField ?? nameof(ListaUtentiQueryModel.Denominazione));
+    var sort = typeof(ListaUtentiQueryModel).GetProperty(parameters.SortField);
     var trovati = utenti
         .Where(u => new[] { u.Denominazione, u.Username, u.Email }.Any(x => x.Contains(search, StringComparison.OrdinalIgnoreCase)))
         .Select(u => new ListaUtentiQueryModel { Id = u.Id, Denominazione = u.Denominazione, Username = u.Username, Profilo = u.Profilo, Abilitato = u.Abilitato })
