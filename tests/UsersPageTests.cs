@@ -86,7 +86,7 @@ public class UsersPageTests : BunitContext
         cut.Find(".modal form").Submit();
 
         cut.WaitForAssertion(() => Assert.Equal(["Amministratore", "Anna Neri"], Names(cut)));
-        Assert.Empty(cut.FindAll(".modal"));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".modal")));
         Assert.Equal("/", (await SignInAsync("anna", "segreta")).Headers.Location?.OriginalString);
     }
 
