@@ -226,7 +226,7 @@ public class Index : ComponentBase
                 fields.OpenElement(132, "div");
                 fields.AddAttribute(133, "class", "col-sm");
                 fields.OpenComponent<TelerikMultiSelect<MultiSelectModel, Guid>>(134);
-                fields.AddAttribute(135, "Data", (IEnumerable<MultiSelectModel>)centriDisponibili);
+                fields.AddAttribute(135, "Data", centriDisponibili);
                 fields.AddAttribute(136, "ValueField", "Value");
                 fields.AddAttribute(137, "TextField", "Text");
                 fields.AddAttribute(138, "Placeholder", ResHelper.GetString("users.pointofsales"));
@@ -333,7 +333,7 @@ public class Index : ComponentBase
                 fields.OpenElement(217, "div");
                 fields.AddAttribute(218, "class", "col-sm");
                 fields.OpenComponent<TelerikMultiSelect<MultiSelectModel, Guid>>(219);
-                fields.AddAttribute(220, "Data", (IEnumerable<MultiSelectModel>)centriDisponibili);
+                fields.AddAttribute(220, "Data", centriDisponibili);
                 fields.AddAttribute(221, "ValueField", "Value");
                 fields.AddAttribute(222, "TextField", "Text");
                 fields.AddAttribute(223, "Placeholder", ResHelper.GetString("users.pointofsales"));
